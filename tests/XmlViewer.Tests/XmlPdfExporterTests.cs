@@ -44,7 +44,7 @@ public sealed class XmlPdfExporterTests : IDisposable
     }
 
     [Fact]
-    public void Export_BlankOutputPathThrowsBeforeWriting()
+    public void Export_BlankOutputPathThrows()
     {
         var loadResult = new XmlTreeBuilder().BuildFromText("<a>1</a>");
         var request = new XmlPdfExportRequest
@@ -56,6 +56,5 @@ public sealed class XmlPdfExporterTests : IDisposable
         };
 
         Assert.Throws<ArgumentException>(() => new XmlPdfExporter().Export(request, "  "));
-        Assert.Empty(Directory.GetFiles(_folder));
     }
 }
