@@ -82,20 +82,20 @@ public sealed class XmlPreviewTableBuilder
         // Comments and processing instructions count as structural children here. So an element
         // holding only a comment still becomes a section. Text children are left out; for a leaf
         // element its own Value is used instead.
-        var childElements = node.Children
+        var structuralChildren = node.Children
             .Where(c => c.Kind == XmlNodeKind.Element
                 || c.Kind == XmlNodeKind.Comment
                 || c.Kind == XmlNodeKind.ProcessingInstruction)
             .ToList();
         var attributes = node.Children.Where(c => c.Kind == XmlNodeKind.Attribute).ToList();
 
-        if (childElements.Count > 0)
+        if (structuralChildren.Count > 0)
         {
             rows.Add(CreateSection(FormatName(node.Name) + ":", depth, node));
             foreach (var attribute in attributes)
                 rows.Add(CreateField(FormatName(attribute.Name), attribute.Value ?? string.Empty, depth + 1, attribute));
 
-            foreach (var child in childElements)
+            foreach (var child in structuralChildren)
                 AppendNode(child, depth + 1, rows);
             return;
         }
