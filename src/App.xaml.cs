@@ -53,7 +53,7 @@ namespace XmlViewer
                 ShowFatal("Krytyczny błąd aplikacji.", ex);
         }
 
-        private static void OnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
+        private static void OnUnobservedTaskException(object? sender, UnobservedTaskExceptionEventArgs e)
         {
             ShowFatal("Błąd zadania w tle.", e.Exception);
             // SetObserved keeps the unobserved task error from being escalated further.
